@@ -1,0 +1,10 @@
+namespace Brimerel.IXVERIO.Infrastructure.Core
+{
+    public enum SerializerTypes
+    {
+        /// <summary>
+        /// Bson is the only serializer format defined so far.
+        /// </summary>
+        Bson = 0
+    }
+}
