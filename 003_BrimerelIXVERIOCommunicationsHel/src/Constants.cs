@@ -12,7 +12,7 @@ namespace Brimerel.IXVERIO.Communications.Helpers
         /// Location of API keys that should be blacklisted as a fallback method
         /// </summary>
         public static string BlacklistedAPIKeyFile =>
-            Path.Combine(FileSystemUtilities.GetEntryAssemblyFolder(), @"ResourceFiles\BlackListedAPIKeys.json");
+            Path.Combine(FileSystemUtilities.GetEntryAssemblyFolder(), "ResourceFiles", "BlackListedAPIKeys.json");
 
         /// <summary>
         /// hub stream subscribe method

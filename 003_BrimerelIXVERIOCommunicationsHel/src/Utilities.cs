@@ -12,6 +12,7 @@ using Brimerel.IXVERIO.Infrastructure.Core;
 using Brimerel.IXVERIO.Infrastructure.Core.Helpers;
 using Brimerel.IXVERIO.Infrastructure.Logging.Facade;
 using Brimerel.IXVERIO.Infrastructure.Logging.Implementation;
+using LoggerFactory = Brimerel.IXVERIO.Infrastructure.Logging.Facade.LoggerFactory;
 // ReSharper disable ClassNeverInstantiated.Global
 // ReSharper disable UnusedMember.Global
 

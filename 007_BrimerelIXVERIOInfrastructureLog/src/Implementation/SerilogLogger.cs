@@ -67,9 +67,9 @@ namespace Brimerel.IXVERIO.Infrastructure.Logging.Implementation
             var outputTemplate =
                 $"{{Timestamp:yyyy-MM-dd HH:mm:ss}}\t{{ProcessName}}:{{ProcessId}}:{{ThreadId}}\t{{Level}}\t{{Message}}{{NewLine}}{{Exception}}";            
 
-            // The backslash separator ties this path to Windows. The sink replaces {Date} with the
+            // The sink replaces {Date} with the
             // day, so "Api" writes to Api_20240115.txt, giving one file per day.
-            var logFilePath = LogUtilities.GetLogFolderPath(logFolder) + @"\" + instance + "_{Date}.txt";
+            var logFilePath = System.IO.Path.Combine(LogUtilities.GetLogFolderPath(logFolder), instance + "_{Date}.txt");
 
             var loggerConfiguration = new LoggerConfiguration()
                  .MinimumLevel.ControlledBy(levelSwitch)
