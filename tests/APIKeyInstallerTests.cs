@@ -4,8 +4,6 @@ using System.IO;
 using Brimerel.IXVERIO.Communications.Helpers;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Brimerel.IXVERIO.Tests
 {
     public class APIKeyInstallerTests
