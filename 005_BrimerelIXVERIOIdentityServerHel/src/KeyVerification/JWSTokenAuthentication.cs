@@ -1,0 +1,6 @@
+namespace Brimerel.IXVERIO.Authentication.KeyVerification
+{
+    public class JWSTokenAuthentication : IJWSTokenAuthentication
+    {
+    }
+}
