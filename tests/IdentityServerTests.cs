@@ -10,6 +10,8 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Brimerel.IXVERIO.Authentication.KeyVerification;
 using Brimerel.IXVERIO.Communications.Helpers;
+using Brimerel.IXVERIO.Communications.Helpers.Exceptions;
+using Brimerel.IXVERIO.Communications.Hosting;
 using Brimerel.IXVERIO.IdentityServer;
 using Brimerel.IXVERIO.Infrastructure.Logging.Implementation;
 using IdentityServer4.Configuration;
@@ -134,6 +136,19 @@ namespace Brimerel.IXVERIO.Tests
 
                 Assert.Equal(args.Length > 0, (await output).Contains(expectedLine));
             }
+        }
+
+        [Fact]
+        public void HostingSettingsHaveDefaultsAndNameAMissingCertificate()
+        {
+            var args = new[] { "--urls", "https://localhost:1", "--standalone", "--noverbose" };
+            HostingUtilities.ParseArgsForStandalone(ref args, out var standAlone, out var noVerbose);
+            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.json"), "{\"Hosting\":{\"CertificateFile\":\"missing.pfx\"}}");
+
+            Assert.True(standAlone && noVerbose);
+            Assert.Equal(new[] { "--urls", "https://localhost:1" }, args);
+            Assert.Equal(HostingUtilities.DefaultIdentityPort, HostingUtilities.GetIdentityPort);
+            Assert.Contains("missing.pfx", Assert.Throws<IxverioCertificateException>(() => HostingUtilities.GetX509Certificate2()).Message);
         }
 
         [Fact]
