@@ -4,6 +4,7 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using Brimerel.IXVERIO.Communications.Helpers.Exceptions;
 using Brimerel.IXVERIO.Infrastructure.Core.Helpers;
+using Microsoft.Extensions.Configuration;
 
 namespace Brimerel.IXVERIO.Communications.Hosting
 {
@@ -19,7 +20,7 @@ namespace Brimerel.IXVERIO.Communications.Hosting
         private const string NoVerboseSwitch = "--noverbose";
 
         public static int GetIdentityPort =>
-            int.TryParse(GetHostingSetting("IdentityPort"), out var port) ? port : DefaultIdentityPort;
+            int.TryParse(GetHostingSection()?["IdentityPort"], out var port) ? port : DefaultIdentityPort;
 
         /// <summary>
         /// Takes the two switches out of args, so the rest can go on to the web host.
@@ -36,11 +37,12 @@ namespace Brimerel.IXVERIO.Communications.Hosting
         /// </summary>
         public static X509Certificate2 GetX509Certificate2()
         {
+            var section = GetHostingSection();
             var certificateFile = Path.Combine(FileSystemUtilities.GetEntryAssemblyFolder(),
-                GetHostingSetting("CertificateFile") ?? string.Empty);
+                section?["CertificateFile"] ?? string.Empty);
             try
             {
-                return X509CertificateLoader.LoadPkcs12FromFile(certificateFile, GetHostingSetting("CertificatePassword"));
+                return X509CertificateLoader.LoadPkcs12FromFile(certificateFile, section?["CertificatePassword"]);
             }
             catch (Exception e)
             {
@@ -48,9 +50,12 @@ namespace Brimerel.IXVERIO.Communications.Hosting
             }
         }
 
-        private static string GetHostingSetting(string key)
+        /// <summary>
+        /// Each call loads the file anew, so a caller reads all the keys it needs from one section.
+        /// </summary>
+        private static IConfigurationSection GetHostingSection()
         {
-            return NetCoreConfigUtils.GetConfigSection(FileSystemUtilities.GetEntryAssemblyFolder(), HostingSection)?[key];
+            return NetCoreConfigUtils.GetConfigSection(FileSystemUtilities.GetEntryAssemblyFolder(), HostingSection);
         }
     }
 }
