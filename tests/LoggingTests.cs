@@ -60,13 +60,15 @@ namespace Brimerel.IXVERIO.Tests
             var instance = "Test" + Guid.NewGuid().ToString("N");
             LoggerConfigForNetCoreApps.BuildLogger(instance, false).LogInformation("default info");
 
-            var log = ReadLog(prefix);
-            Assert.Contains("configured error", log);
-            Assert.DoesNotContain("configured warning", log);
-            Assert.DoesNotContain("unparsable info", ReadLog(unparsable));
-            Assert.Contains("unparsable warning", ReadLog(unparsable));
-            Assert.Contains("There are no appsettings.json file", ReadLog(instance));
-            Assert.Contains("default info", ReadLog(instance));
+            var configuredLog = ReadLog(prefix);
+            Assert.Contains("configured error", configuredLog);
+            Assert.DoesNotContain("configured warning", configuredLog);
+            var unparsableLog = ReadLog(unparsable);
+            Assert.DoesNotContain("unparsable info", unparsableLog);
+            Assert.Contains("unparsable warning", unparsableLog);
+            var defaultLog = ReadLog(instance);
+            Assert.Contains("There are no appsettings.json file", defaultLog);
+            Assert.Contains("default info", defaultLog);
             Assert.Throws<ArgumentException>(() => LoggerConfigForNetCoreApps.BuildLogger(" ", false));
         }
 
