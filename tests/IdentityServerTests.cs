@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -79,6 +80,13 @@ namespace Brimerel.IXVERIO.Tests
                     Assert.Contains("access_token", await RequestToken(client, ApiKey));
                     Assert.Contains("invalid_client", await RequestToken(client, "wrong-key"));
                     Assert.Contains("invalid_client", await RequestToken(client, new string('k', 1001)));
+
+                    var preflight = new HttpRequestMessage(HttpMethod.Options, "connect/token");
+                    preflight.Headers.Add("Origin", "https://elsewhere.example");
+                    preflight.Headers.Add("Access-Control-Request-Method", "POST");
+                    var cors = await client.SendAsync(preflight);
+                    Assert.Equal("*", cors.Headers.GetValues("Access-Control-Allow-Origin").Single());
+                    Assert.False(cors.Headers.Contains("Access-Control-Allow-Credentials"));
                 }
                 finally
                 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Brimerel.IXVERIO.Infrastructure.Core;
 using Brimerel.IXVERIO.Infrastructure.Core.BaseClasses;
 using Brimerel.IXVERIO.Infrastructure.Core.Helpers;
@@ -84,6 +85,8 @@ namespace Brimerel.IXVERIO.Tests
             Assert.Equal(2, PersistToJsonHelper<Sample>.Load(file, isCompressed).Count);
             PersistToXmlHelper<Sample>.Save(file, sample, isCompressed);
             Assert.Equal("sample", PersistToXmlHelper<Sample>.Load(file, isCompressed).Name);
+            PersistToXmlHelper<Sample>.Append(file, new Sample { Name = "appended" }, isCompressed);
+            Assert.Equal("appended", PersistToXmlHelper<Sample>.Load(file, isCompressed).Name);
         }
 
         [Fact]
@@ -102,7 +105,9 @@ namespace Brimerel.IXVERIO.Tests
 
             PersistToXmlHelper<Sample>.FormattedXmlSave(file, sample);
             Assert.Equal(2, PersistToXmlHelper<Sample>.Load(file).Count);
-            PersistToXmlHelper<Sample>.Append(file, sample);
+            PersistToXmlHelper<Sample>.Append(file, new Sample { Name = "appended" });
+            Assert.Equal("appended", PersistToXmlHelper<Sample>.Load(file).Name);
+            File.WriteAllText(file, "");
             Assert.Throws<FieldAccessException>(() => PersistToXmlHelper<Sample>.Load(file));
         }
 
@@ -136,6 +141,7 @@ namespace Brimerel.IXVERIO.Tests
 
             Assert.Equal(DataIntegrity.GetHash(above), DataIntegrity.GetHash(DataGenerator.GenerateBinaryData(2L * length + 5)));
             Assert.NotEqual(DataIntegrity.GetHash(above), DataIntegrity.GetHash(pattern));
+            Assert.Equal("900150983CD24FB0D6963F7D28E17F72", DataIntegrity.GetHash(System.Text.Encoding.ASCII.GetBytes("abc")));
         }
 
         [Fact]
@@ -153,7 +159,7 @@ namespace Brimerel.IXVERIO.Tests
         }
 
         [Fact]
-        public void ProcessesReportSuccessOrTheError()
+        public async Task ProcessesReportSuccessOrTheError()
         {
             var creator = new ProcessCreator("Test");
 
@@ -161,6 +167,10 @@ namespace Brimerel.IXVERIO.Tests
             Assert.StartsWith(ProcessCreator.Success, success);
             Assert.Contains("hello", success);
             Assert.StartsWith("Error", creator.CreateAndRun("false", "", false, workingDirectory: "/bin"));
+            Assert.StartsWith(ProcessCreator.Success, creator.CreateAndRun("bin/echo", "", false, workingDirectory: "/"));
+            var longOutput = Task.Run(() => new ProcessCreator("Long").CreateAndRun("/usr/bin/seq", "1 100000", false));
+            Assert.Same(longOutput, await Task.WhenAny(longOutput, Task.Delay(TimeSpan.FromSeconds(30))));
+            Assert.EndsWith("\n100000\n", await longOutput);
             Assert.StartsWith(ProcessCreator.Success, creator.CreateAndRun("/bin/false", "", false, isStopTest: true));
             Assert.Throws<FileNotFoundException>(() => creator.CreateAndRun(TempFile(), "", false));
         }
@@ -181,7 +191,7 @@ namespace Brimerel.IXVERIO.Tests
         [Fact]
         public void UtilitiesCompareConvertAndReadSettings()
         {
-            Assert.True(Utilities.AreDoublesEqual(double.PositiveInfinity, double.NegativeInfinity));
+            Assert.False(Utilities.AreDoublesEqual(double.PositiveInfinity, double.NegativeInfinity));
             Assert.True(Utilities.AreDoublesEqual(double.NaN, double.NaN));
             Assert.True(Utilities.AreDoublesEqual(1.0, 1.05, 0.1));
             Assert.Equal(-1, Utilities.CompareDoubles(1.0, 1.5));

@@ -30,10 +30,9 @@ namespace Brimerel.IXVERIO.IdentityServer
             services.AddCors(options =>
             {
                 options.AddPolicy("CorsPolicy",
-                    builder => builder.SetIsOriginAllowed(origin => true)
+                    builder => builder.AllowAnyOrigin()
                     .AllowAnyMethod()
-                    .AllowAnyHeader()
-                    .AllowCredentials());
+                    .AllowAnyHeader());
             });
 
             ConfigurationService.ConfigureService(services);

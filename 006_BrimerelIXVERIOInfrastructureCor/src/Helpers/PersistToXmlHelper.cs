@@ -29,22 +29,27 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
             // The serializer is built outside the try, so a type XmlSerializer cannot handle
             // throws its own exception rather than FieldAccessException.
             XmlSerializer serializer = new XmlSerializer(typeof(T));
+            XmlWriterSettings settings = new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true, Encoding = new System.Text.UTF8Encoding(false) };
             try
             {
-                // Each call appends a complete XML document, so the file holds several root
-                // elements and Load cannot read it back whole.
+                // Each call appends one root element with no XML declaration or byte order mark,
+                // so Load can read the file as a sequence of elements.
                 using (FileStream stream = new FileStream(fullPath, FileMode.Append))
                 {
                     if (!isCompressed)
                     {
-                        serializer.Serialize(stream, obj);
+                        using (XmlWriter writer = XmlWriter.Create(stream, settings))
+                        {
+                            serializer.Serialize(writer, obj);
+                        }
                     }
                     else
                     {
                         // Each compressed append adds its own gzip member to the end of the file.
                         using (GZipStream zipStream = new GZipStream(stream, CompressionMode.Compress))
+                        using (XmlWriter writer = XmlWriter.Create(zipStream, settings))
                         {
-                            serializer.Serialize(zipStream, obj);
+                            serializer.Serialize(writer, obj);
                         }
                     }
                 }
@@ -111,14 +116,12 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
                 {
                     if (!isCompressed)
                     {
-                        // The whole file must be one document, so files built with Append fail
-                        // here.
-                        return (T)serializer.Deserialize(stream);
+                        return Deserialize(serializer, stream);
                     }
 
                     using (GZipStream zipStream = new GZipStream(stream, CompressionMode.Decompress))
                     {
-                        return (T)serializer.Deserialize(zipStream);
+                        return Deserialize(serializer, zipStream);
                     }
                 }
             }
@@ -164,6 +167,29 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
             catch (Exception exc)
             {
                 throw new FieldAccessException($"PersistToXMLHelper::Save() - Failed to Save {typeof(T).FullName} object to {fullPath}. Reason: {exc.Message}.");
+            }
+        }
+
+        /// <summary>
+        /// Reads the root elements in turn, so a file built with Append gives the object appended
+        /// last; a file that starts with no element fails as before.
+        /// </summary>
+        private static T Deserialize(XmlSerializer serializer, Stream stream)
+        {
+            using (XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+            {
+                if (reader.MoveToContent() != XmlNodeType.Element)
+                {
+                    throw new XmlException("Root element is missing.");
+                }
+
+                var obj = default(T);
+                while (reader.MoveToContent() == XmlNodeType.Element)
+                {
+                    obj = (T)serializer.Deserialize(reader);
+                }
+
+                return obj;
             }
         }
     }

@@ -20,6 +20,8 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
 
         private Process process;
 
+        private readonly object processLock = new object();
+
         public ProcessCreator(string processId)
         {
             this.processId = processId;
@@ -59,7 +61,7 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
                     StartInfo =
                     {
                         Arguments = args,
-                        FileName = processPath,
+                        FileName = fullpath,
                         WorkingDirectory = workingDirectory
                     }
                 };
@@ -80,7 +82,7 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
                         
             try
             {
-                StreamReader reader = null;
+                string output = null;
 
                 Console.WriteLine(string.Format(Resources.ProcessCreatorStartMsg, processId));
 
@@ -88,9 +90,9 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
 
                 if (process.StartInfo.RedirectStandardOutput)
                 {
-                    // Output is read only after exit, so a child that fills the pipe buffer can
-                    // block and WaitForExit never returns.
-                    reader = process.StandardOutput;
+                    // Output is read to its end before the wait, so a child that fills the pipe
+                    // buffer is never left blocked.
+                    output = process.StandardOutput.ReadToEnd();
                 }
 
                 process.WaitForExit();
@@ -108,7 +110,7 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
                 if (process?.ExitCode == 0)
                 {
                     var msg = $"{Success} - {processId} ran to completion with {args}";
-                    return process.StartInfo.RedirectStandardOutput ? msg + "\n" + reader?.ReadToEnd() : msg;
+                    return process.StartInfo.RedirectStandardOutput ? msg + "\n" + output : msg;
                 }
                 else
                 {
@@ -129,9 +131,12 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
             {
                 // Disposed and cleared after each run, so StopProcess only acts while CreateAndRun
                 // is still waiting.
-                process.Dispose();
+                lock (processLock)
+                {
+                    process.Dispose();
 
-                process = null;
+                    process = null;
+                }
             }
         }
 
@@ -140,12 +145,15 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
         /// </summary>
         public void StopProcess()
         {
-            if (process == null || process.HasExited)
+            lock (processLock)
             {
-                return;
-            }
+                if (process == null || process.HasExited)
+                {
+                    return;
+                }
 
-            process.Kill();
+                process.Kill();
+            }
         }
     }
 }
