@@ -86,9 +86,8 @@ namespace APIKeyInstaller
 
             string logpath = Path.GetTempPath();
 
-            // The name joins day, month and year without padding or separators, so 1 Nov 2023 and
-            // 11 Jan 2023 both give "1112023"; those dates share one log file.
-            string filename = DateTime.Now.Day.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Year.ToString() + "APIKeyInstaller_Log.txt";
+            // Day and month are padded to two digits, so each date gets its own log file.
+            string filename = DateTime.Now.Day.ToString("00") + DateTime.Now.Month.ToString("00") + DateTime.Now.Year.ToString() + "APIKeyInstaller_Log.txt";
 
             // Logging failures are swallowed so a locked or unwritable temp file never stops the
             // install; the console line above is already written.

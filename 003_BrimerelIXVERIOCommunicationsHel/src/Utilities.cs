@@ -51,7 +51,7 @@ namespace Brimerel.IXVERIO.Communications.Helpers
         /// pattern has no end anchor. A prefix can match while trailing text is left over, so
         /// VerifyStreamId compares the matched length with the whole string.
         /// </summary>
-        private static readonly Regex TopicRegex = new Regex(@"(?<topic>^[a-zA-Z]\w*(?<subTopic>(?<separator>[\.\-_/])(?<subTopicText>[a-zA-Z]\w*))*)", RegexOptions.Compiled);
+        private static readonly Regex TopicRegex = new Regex(@"(?<topic>^[a-zA-Z](?:_?[^\W_])*(?<subTopic>(?<separator>[\.\-_/])(?<subTopicText>[a-zA-Z](?:_?[^\W_])*))*)", RegexOptions.Compiled);
 
         /// <summary>
         /// Create a new KeyStorage for encryption and storage

@@ -46,7 +46,7 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
         /// </summary>
         public ConfigUtil(Type t, string clientSectionRoot = "")
         {
-            ConfigFileExist = File.Exists(t.Assembly.Location);
+            ConfigFileExist = File.Exists(t.Assembly.Location + ".config");
 
             if (ConfigFileExist)
             {

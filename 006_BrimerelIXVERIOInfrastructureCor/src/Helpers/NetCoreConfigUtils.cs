@@ -39,10 +39,9 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
                     return null;
                 }
 
-                // The file is watched for changes, so values in the returned section can change
-                // after a later edit on disk.
+                // The file is read once and not watched, so each call starts no file watcher.
                 var builder = new ConfigurationBuilder().SetBasePath(workingDirectory)
-                    .AddJsonFile(JsonAppSettingsFileName, optional: true, reloadOnChange: true);
+                    .AddJsonFile(JsonAppSettingsFileName, optional: true, reloadOnChange: false);
 
                 var configurationRoot = builder.Build();
 

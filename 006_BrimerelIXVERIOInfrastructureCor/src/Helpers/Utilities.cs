@@ -52,11 +52,11 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
                                                            Double tolerance = Double.Epsilon)
         {
 
-            // Two infinities count as equal whatever their signs, because the subtraction below
+            // Two infinities are equal only with the same sign, because the subtraction below
             // would give NaN or infinity instead of a zero difference.
             if ((Double.IsInfinity(d1) && Double.IsInfinity(d2)))
             {
-                return true;
+                return d1 == d2;
             }
             else if ((Double.IsNaN(d1) && Double.IsNaN(d2)))
             {

@@ -32,36 +32,41 @@ namespace Brimerel.IXVERIO.Infrastructure.Logging.Facade
 
         public ILogger CreateRollingFileLogger(string applicationLogFolderName, string instance = DefaultLoggerName)
         {
-            // The check and the add are not atomic, so two threads can each build a logger for one
-            // name. Only the first is cached and the other still gets returned.
-            if (loggerTracker.ContainsKey(instance))
+            // The check and the add are made under one lock, so one logger is built for a name.
+            lock (loggerTracker)
             {
-                return loggerTracker[instance];
+                if (loggerTracker.ContainsKey(instance))
+                {
+                    return loggerTracker[instance];
+                }
+
+                var logger = new SerilogLogger(applicationLogFolderName,
+                    instance);
+
+                loggerTracker.TryAdd(instance, logger);
+
+                return logger;
             }
-
-            var logger = new SerilogLogger(applicationLogFolderName,
-                instance);
-
-            loggerTracker.TryAdd(instance, logger);
-
-            return logger;
         }
 
         public ILogger CreateRollingFileLogger(string applicationLogFolderName, FilterLevels level, bool includeConsoleSink = false,string instance = DefaultLoggerName)
         {
             // A cached logger is returned as is, so the level and includeConsoleSink arguments are
             // ignored for a name already in use.
-            if (loggerTracker.ContainsKey(instance))
+            lock (loggerTracker)
             {
-                return loggerTracker[instance];
+                if (loggerTracker.ContainsKey(instance))
+                {
+                    return loggerTracker[instance];
+                }
+
+                var logger = new SerilogLogger(applicationLogFolderName,
+                    instance, level, includeConsoleSink);
+
+                loggerTracker.TryAdd(instance, logger);
+
+                return logger;
             }
-
-            var logger = new SerilogLogger(applicationLogFolderName,
-                instance, level, includeConsoleSink);
-
-            loggerTracker.TryAdd(instance, logger);
-
-            return logger;
         }
 
         public ILogger<T> CreateTypedLogger<T>(string applicationLogFolderName, FilterLevels level, bool includeConsoleSink = false)
@@ -71,17 +76,20 @@ namespace Brimerel.IXVERIO.Infrastructure.Logging.Facade
             var loggerName = typeof(T).Name;
             SerilogLogger logger;
             
-            if (loggerTracker.ContainsKey(loggerName))
+            lock (loggerTracker)
             {
-                // An entry that is not a SerilogLogger becomes null and leads to the exception
-                // below.
-                logger = loggerTracker[loggerName] as SerilogLogger;
-            }
-            else
-            {
-                logger = new SerilogLogger(applicationLogFolderName,
-                    loggerName, level, includeConsoleSink);
-                loggerTracker.TryAdd(loggerName, logger);
+                if (loggerTracker.ContainsKey(loggerName))
+                {
+                    // An entry that is not a SerilogLogger becomes null and leads to the exception
+                    // below.
+                    logger = loggerTracker[loggerName] as SerilogLogger;
+                }
+                else
+                {
+                    logger = new SerilogLogger(applicationLogFolderName,
+                        loggerName, level, includeConsoleSink);
+                    loggerTracker.TryAdd(loggerName, logger);
+                }
             }
 
             if (logger == null)

@@ -45,13 +45,12 @@ namespace Brimerel.IXVERIO.Infrastructure.Logging.Implementation
 
         public Serilog.ILogger NativeLogger => logger;
         /// <summary>
-        /// This closes the global Serilog.Log logger, not the per-instance logger built in this
-        /// class, so that logger's file sink is left open.
+        /// Flushes and closes this instance's sinks, leaving the global Serilog.Log logger alone.
         /// </summary>
         public void Dispose()
         {
             //To prevent any memory leak, would better to call following code during the Application offline event handler 
-            Serilog.Log.CloseAndFlush();
+            (logger as IDisposable)?.Dispose();
         }
 
         private static Serilog.ILogger CreateFileLogger(string logFolder, string instance)
