@@ -158,7 +158,7 @@ namespace Brimerel.IXVERIO.Communications.Helpers
             // d. Valid topic cannot end with special character - \. _ /
             if (String.IsNullOrWhiteSpace(streamId) || streamId.Length < 2 || streamId.Length > 128)
             {
-                throw new IxverioCommunicationException($"streamId length must be between {2} to {128}");
+                throw new IxverioCommunicationException("streamId length must be between 2 to 128");
             }
             if (!TopicRegex.IsMatch(streamId))
             {
@@ -170,7 +170,7 @@ namespace Brimerel.IXVERIO.Communications.Helpers
             // 4, so it is rejected. For "a.b" the match is 3 long, which equals 3, so it is
             // accepted.
             var matches = TopicRegex.Matches(streamId);
-            var toalMatchedLength = 0;
+            var totalMatchedLength = 0;
             foreach (Match match in matches)
             {
                 if (!match.Success)
@@ -179,10 +179,10 @@ namespace Brimerel.IXVERIO.Communications.Helpers
                                                         "must start and end with an alphanumeric character");
                 }
 
-                toalMatchedLength += match.Length + 1; // 1 for separator
+                totalMatchedLength += match.Length + 1; // 1 for separator
             }
-            toalMatchedLength -= 1;
-            if (toalMatchedLength != streamId.Length)
+            totalMatchedLength -= 1;
+            if (totalMatchedLength != streamId.Length)
             {
                 throw new IxverioCommunicationException("The streamId  must consist of alphanumeric characters, '-', '_' or '.', and " +
                                                     "must start and end with an alphanumeric character");

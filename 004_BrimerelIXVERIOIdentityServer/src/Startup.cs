@@ -50,7 +50,7 @@ namespace Brimerel.IXVERIO.IdentityServer
                 {
                     appBuilder.Run(async context =>
                     {
-                        context.Response.StatusCode = 500;
+                        context.Response.StatusCode = StatusCodes.Status500InternalServerError;
                         await context.Response.WriteAsync("Unexpected error from service!");
                     });
                 });

@@ -69,7 +69,7 @@ namespace Brimerel.IXVERIO.IdentityServerHelpers
 
             // Matches are gathered first and removed in a second pass, because removing from the
             // service collection while enumerating it would throw.
-            var secreatParsers = new List<ServiceDescriptor>();
+            var secretParsersAndValidators = new List<ServiceDescriptor>();
 
             foreach (var item in srvColl)
             {
@@ -78,11 +78,11 @@ namespace Brimerel.IXVERIO.IdentityServerHelpers
                 if (item.ServiceType == typeof(IdentityServer4.Validation.ISecretParser) ||
                     item.ServiceType == typeof(IdentityServer4.Validation.ISecretValidator))
                 {
-                    secreatParsers.Add(item);
+                    secretParsersAndValidators.Add(item);
                 }
             }
 
-            foreach (var item in secreatParsers)
+            foreach (var item in secretParsersAndValidators)
             {
                 srvColl.Remove(item);
             }

@@ -194,8 +194,6 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
                 sect = _sections[section];
             }
 
-            // ReSharper disable once UnusedVariable
-            var discard = sect.Settings.Get(key);
             // A missing key throws a null reference here, which callers treat as absent.
             return sect.Settings.Get(key).Value.ValueXml.InnerText;
         }

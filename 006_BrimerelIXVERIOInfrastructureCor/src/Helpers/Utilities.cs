@@ -129,9 +129,7 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
         public static String MongoDbConnectionString()
         {
             // Only the host is used, so the port and credentials come from the driver defaults.
-            var requestHandler = "mongodb://" + GetMongoDbHost();
-
-            return requestHandler;
+            return "mongodb://" + GetMongoDbHost();
         }
 
         /// <summary>
@@ -217,14 +215,14 @@ namespace Brimerel.IXVERIO.Infrastructure.Core.Helpers
             foreach (var exception in ae.InnerExceptions)
             {
                 ret.Append(exception.Message + "\n");
-                if (exception is AggregateException)
+                if (exception is AggregateException aggregate)
                 {
-                    ret.Append(GetAggregateExceptionMessage((AggregateException)exception));
+                    ret.Append(GetAggregateExceptionMessage(aggregate));
                 }
 
-                if (exception.InnerException is AggregateException)
+                if (exception.InnerException is AggregateException innerAggregate)
                 {
-                    ret.Append(GetAggregateExceptionMessage((AggregateException)exception.InnerException));
+                    ret.Append(GetAggregateExceptionMessage(innerAggregate));
                 }
             }
 

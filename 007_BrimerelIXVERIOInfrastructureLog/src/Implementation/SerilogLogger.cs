@@ -64,7 +64,7 @@ namespace Brimerel.IXVERIO.Infrastructure.Logging.Implementation
             var levelSwitch = LogUtilities.GetSerilogLevelSwitch(level);
 
             var outputTemplate =
-                $"{{Timestamp:yyyy-MM-dd HH:mm:ss}}\t{{ProcessName}}:{{ProcessId}}:{{ThreadId}}\t{{Level}}\t{{Message}}{{NewLine}}{{Exception}}";            
+                "{Timestamp:yyyy-MM-dd HH:mm:ss}\t{ProcessName}:{ProcessId}:{ThreadId}\t{Level}\t{Message}{NewLine}{Exception}";
 
             // The sink replaces {Date} with the
             // day, so "Api" writes to Api_20240115.txt, giving one file per day.
@@ -87,7 +87,7 @@ namespace Brimerel.IXVERIO.Infrastructure.Logging.Implementation
             return loggerConfiguration.CreateLogger();
         }
 
-        #region Micorsoft framework logger bridge
+        #region Microsoft framework logger bridge
 
         /// <summary>
         /// All framework calls go to the bridged logger, which applies the level switch through
