@@ -1,5 +1,5 @@
 // The libraries as a caller writes them: run with `dotnet run examples/LibraryExample.cs`.
-#:project ../003_BrimerelIXVERIOCommunicationsHel/src/Brimerel.IXVERIO.Communications.Helpers.csproj
+#:project ../src/Brimerel.IXVERIO.Communications.Helpers/Brimerel.IXVERIO.Communications.Helpers.csproj
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
